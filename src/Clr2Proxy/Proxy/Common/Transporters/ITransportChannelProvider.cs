@@ -1,0 +1,9 @@
+namespace Cynorix.ClrExtension.Common.Transporters
+{
+internal interface ITransportChannelProvider
+{
+    void Initialize();
+    ITransportServerChannel CreateServerChannel();
+    ITransportClientChannel CreateClientChannel();
+}
+}

@@ -1,0 +1,12 @@
+namespace Cynorix.ClrExtension.Common.Transporters
+{
+using System;
+
+internal interface ITransportServerChannel : ITransportChannel, IDisposable
+{
+    string Start();
+    void Start(string presetServerId);
+    void Shutdown();
+    event Action ClientDisconnected;
+}
+}

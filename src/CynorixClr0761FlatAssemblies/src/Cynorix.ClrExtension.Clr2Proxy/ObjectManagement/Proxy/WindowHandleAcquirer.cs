@@ -1,0 +1,6 @@
+namespace Cynorix.ClrExtension.Common.Proxy
+{
+    using System;
+
+    internal delegate int WindowEnumProc(IntPtr hwnd, IntPtr lparam);
+}

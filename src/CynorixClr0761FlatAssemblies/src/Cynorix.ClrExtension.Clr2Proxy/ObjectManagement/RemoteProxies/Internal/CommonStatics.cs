@@ -1,0 +1,3 @@
+namespace Cynorix.ClrExtension.Common.Proxy
+{
+}

@@ -1,0 +1,5 @@
+namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
+{
+    using Cynorix.ClrExtension.Common.Messages;
+    using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
+}

@@ -1,0 +1,43 @@
+using System;
+
+using Cynorix;
+using Cynorix.FrameComponent.Utilities.Formatting;
+using Cynorix.ClrExtension.Common.Messages;
+using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
+
+using Cynorix.Dtm.AccessControl;
+using Cynorix.Dtm.DataAccess;
+
+namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
+{
+	internal class InstanceCustomConfigurationRemoteProxy : RemoteProxyBase, IInstanceCustomConfiguration
+	{
+        public InstanceCustomConfigurationRemoteProxy(ObjectReference objectReference, IManagedObjectTable managedObjectTable, IGenericInvocation remoteInvocation)
+            :base (objectReference, managedObjectTable, remoteInvocation)
+        {
+        }
+        #region ICustomConfiguration Members
+    
+        IAsyncResult ICustomConfiguration.BeginGetAllDataInfo(AsyncCallback callback, object asyncState)
+        {
+            return InvokeBeginAsyncMethod("BeginGetAllDataInfo", callback, asyncState);
+        }
+
+        DataInfo ICustomConfiguration.EndGetAllDataInfo(IAsyncResult asyncResult)
+        {
+            return InvokeEndAsyncMethod<DataInfo>("EndGetAllDataInfo", asyncResult);
+        }
+
+        IAsyncResult ICustomConfiguration.BeginEnableParameters(CynorixList<IdReference> accessibleDataItemIds, AsyncCallback callback, object asyncState)
+        {
+            return InvokeBeginAsyncMethod<CynorixList<IdReference>>
+                ("BeginEnableParameters", accessibleDataItemIds, callback, asyncState);
+        }
+
+        void ICustomConfiguration.EndEnableParameters(IAsyncResult asyncResult)
+        {
+            InvokeEndAsyncMethodVoid("EndEnableParameters", asyncResult);
+        }
+        #endregion
+	}
+}
