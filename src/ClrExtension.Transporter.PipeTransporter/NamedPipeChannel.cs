@@ -88,7 +88,7 @@ namespace Cynorix.ClrExtension.Common.Transporters.NamedPipeTransporters
         {
             lock (this._formatterLock)
             {
-                this._formatter = new StreamEnvelopeFormatter(this.SendMessage, this.OnTransporterMessageReceived);
+                this._formatter = new PackageEnvelopeFormatter(this.SendMessage, this.OnTransporterMessageReceived);
                 this._readBuffer = new byte[this._formatter.MaxSendMessageLength];
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using Cynorix.ClrExtension.Common.Exceptions;
 using Cynorix.ClrExtension.Common.Messages;
 using Cynorix.ClrExtension.Common.Transporters;
 using Cynorix.ClrExtension.Common.Transporters.NamedPipeTransporters;
@@ -72,6 +73,23 @@ namespace Cynorix.ClrExtension.Common.Transporters
         {
             this._channel = channel;
             this._channel.StartListening(this.OnRequestReceived, this.OnResponseReceived);
+        }
+
+        /// <summary>
+        /// Sends the request and waits for its response; an InternalErrorResponse is thrown as an exception.
+        /// </summary>
+        protected TResponse ExecuteSynchroneousRequest<TRequest, TResponse>(TRequest request)
+            where TRequest : TransporterRequest
+            where TResponse : TransporterResponse
+        {
+            var response = this.ExecuteSynchroneousRequest(request);
+            var error = response as InternalErrorResponse;
+            if (error != null)
+            {
+                throw new RemoteCallException(error.Message);
+            }
+
+            return (TResponse)response;
         }
 
         private TransporterResponse ExecuteSynchroneousRequest(TransporterRequest request)

@@ -1,9 +1,6 @@
 namespace Cynorix.ClrExtension.Common.Transporters.EnvelopeFormatters
 {
-using Cynorix.ClrExtension.Common.Logging;
 using Cynorix.ClrExtension.Common.Messages;
-using Cynorix.ClrExtension.Common.Utilities;
-using Cynorix.ClrExtension.Interfaces;
 
 internal delegate void ReceivedEnvelopeHandler(TransporterEnvelope envelope);
 
