@@ -4,7 +4,6 @@ using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
 using Cynorix.Dtm;
 using Cynorix.Dtm.Network;
 using Cynorix.Frame;
-using ProfileBusType = Cynorix.Dtm.Network.Enums.ProfileBusType;
 
 namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
 {

@@ -1,21 +1,8 @@
 using System;
 using Cynorix.ClrExtension.Common.Messages;
 using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
-using Cynorix.Datatypes;
 using Cynorix.Dtm;
 using Cynorix.Dtm.DataAccess;
-using Cynorix.Dtm.Device;
-using Cynorix.Dtm.Device.Enums;
-using Cynorix.Dtm.VariableAccess;
-using Cynorix.Dtm.VariableAccess.VariableTypes;
-using Cynorix.Interface.Datatypes.User.ValueProcessing.ValueDescriptions;
-using Cynorix.Interfaces;
-using Cynorix.Interfaces.Datatypes;
-using Cynorix.Interfaces.Datatypes.User;
-using Cynorix.Interfaces.Datatypes.User.ValueProcessing;
-using Cynorix.Interfaces.Device;
-using Cynorix.Interfaces.Enums;
-using ProfileBusType = Cynorix.Dtm.Network.Enums.ProfileBusType;
 
 namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
 {

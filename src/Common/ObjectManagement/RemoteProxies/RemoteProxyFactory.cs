@@ -15,7 +15,6 @@ using Cynorix.Dtm.Functions;
 using Cynorix.Frame;
 using Cynorix.Frame.Ui;
 using Cynorix.Frame.Storage;
-using Cynorix.ClrExtension.Common.System;
 using Cynorix.Dtm.ProcessImage;
 
 namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies

@@ -1,7 +1,6 @@
 using Cynorix.ClrExtension.Common.Messages;
 using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
 using System;
-using Cynorix.Frame.Services;
 using System.Diagnostics.CodeAnalysis;
 
 namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies

@@ -2,7 +2,6 @@ using Cynorix.ClrExtension.Common.Messages;
 using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
 using Cynorix.Dtm.Functions;
 using Cynorix.Dtm.Ui;
-using Cynorix.ClrExtension.Common.System;
 using System.Diagnostics.CodeAnalysis;
 namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
 {

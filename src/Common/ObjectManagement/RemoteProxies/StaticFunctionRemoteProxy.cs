@@ -4,8 +4,6 @@ using Cynorix.ClrExtension.Common.Messages;
 using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
 using Cynorix.Dtm.Functions;
 using Cynorix.Frame;
-using Cynorix.Frame.Services;
-using Cynorix.ClrExtension.Common.System;
 using System.Diagnostics.CodeAnalysis;
 using System.Collections.Generic;
 

@@ -2,9 +2,7 @@ using System;
 using System.Drawing;
 using Cynorix.ClrExtension.Common.Messages;
 using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
-using Cynorix.Datatypes;
 using Cynorix.Dtm;
-using Cynorix.Interfaces.Enums;
 
 namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
 {

@@ -1,16 +1,8 @@
 using System;
 using Cynorix.ClrExtension.Common.Messages;
 using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
-using Cynorix.Datatypes;
 using Cynorix.Dtm;
-using Cynorix.Dtm.Device;
-using Cynorix.Dtm.Device.Enums;
-using Cynorix.Dtm.Network.Enums;
 using Cynorix.Frame;
-using Cynorix.Interfaces.Datatypes;
-using Cynorix.Interfaces.Datatypes.User;
-using Cynorix.Interfaces.Device;
-using Cynorix.Interfaces.Enums;
 
 namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
 {

@@ -251,7 +251,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
 
         IDtmRoleAccess IDtm.GetDtmRoleAccess(Guid roleId)
         {
-            return InvokeSynchroneousMethod<IDtmRoleAccess>("GetDtmRoleAccess", roleId);
+            return InvokeSynchroneousMethod<IDtmRoleAccess, Guid>("GetDtmRoleAccess", roleId);
         }
 
         internal override InvokeResult RaiseEvent(string eventName, object[] parameters)

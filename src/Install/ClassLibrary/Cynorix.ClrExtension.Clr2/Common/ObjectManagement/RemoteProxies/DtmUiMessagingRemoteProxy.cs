@@ -1,7 +1,6 @@
 using System;
 
 using Cynorix;
-using Cynorix.FrameComponent.Utilities.Formatting;
 using Cynorix.ClrExtension.Common.Messages;
 using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
 using Cynorix.Dtm;

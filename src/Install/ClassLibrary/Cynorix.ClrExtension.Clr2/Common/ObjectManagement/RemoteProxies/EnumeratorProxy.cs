@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Cynorix.ClrExtension.Common.Messages;
 using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
-using Cynorix.FrameComponent.Utilities.Formatting;
 
 namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
 {

@@ -2,10 +2,7 @@ using System;
 
 using Cynorix;
 using Cynorix.Dtm;
-using Cynorix.Dtm.Events;
 using Cynorix.Dtm.Functions;
-using Cynorix.Dtm.Processes;
-using Cynorix.Dtm.FunctionGroup;
 using Cynorix.Dtm.AccessControl;
 using Cynorix.Dtm.DataAccess;
 using Cynorix.Frame;
