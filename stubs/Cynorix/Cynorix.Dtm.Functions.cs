@@ -13,10 +13,12 @@ namespace Cynorix.Dtm.Functions
     [Serializable]
     public class FunctionArgument
     {
+        public double Value { get; set; }
     }
     [Serializable]
     public class FunctionResult
     {
+        public double Value { get; set; }
     }
     [Serializable]
     public class FunctionInfo

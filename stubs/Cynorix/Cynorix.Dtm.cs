@@ -39,6 +39,8 @@ namespace Cynorix.Dtm
     [Serializable]
     public class DtmInfo
     {
+        public string Name { get; set; }
+        public string Culture { get; set; }
     }
     [Serializable]
     public class TypeInfo
@@ -63,10 +65,12 @@ namespace Cynorix.Dtm
     [Serializable]
     public class DtmRequestMessage
     {
+        public string Text { get; set; }
     }
     [Serializable]
     public class DtmResponseMessage
     {
+        public string Text { get; set; }
     }
     public interface IDtm
     {
