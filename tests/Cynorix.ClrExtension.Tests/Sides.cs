@@ -39,9 +39,12 @@ namespace Cynorix.ClrExtension.Tests
 
         public ManagedObjectTable SurrogateTable { get; private set; }
 
-        internal SurrogateManager Surrogate
+        /// <summary>
+        /// The frame's way to the surrogate.
+        /// </summary>
+        public IGenericInvocation ToSurrogate
         {
-            get { return this._surrogate; }
+            get { return this._frameChannel; }
         }
 
         /// <summary>

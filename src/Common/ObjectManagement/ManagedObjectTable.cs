@@ -107,7 +107,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
       }
 
       // see if we have a ShortCutInvocation Channel
-      if (method.MethodType != MethodType.Dispose)
+      if (method.MethodType != MethodType.Dispose && method.MethodType != MethodType.Event)
       {
         var remoteProxy = managedObject.GetObject() as RemoteProxyBase;
         if (remoteProxy != null)

@@ -1,0 +1,212 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Windows;
+using Cynorix.Communication;
+using Cynorix.Dtm;
+using Cynorix.Dtm.Functions;
+using Cynorix.Dtm.Ui;
+using Cynorix.Frame;
+using Cynorix.Frame.Storage;
+using Cynorix.Frame.Ui;
+
+namespace Cynorix.ClrExtension.Tests
+{
+    /// <summary>
+    /// Test double of a frame: its version, and a frame UI whose progress display asks the caller's cancel handler at once.
+    /// </summary>
+    internal sealed class TestFrame : IFrame, IFrameUi
+    {
+        public bool? CancelAnswer { get; private set; }
+
+        public IFrameUi FrameUi
+        {
+            get { return this; }
+        }
+
+        public ITopology Topology { get; private set; }
+
+        public ITrace Trace { get; private set; }
+
+        public IAuditTrail AuditTrail { get; private set; }
+
+        public IProcessImageValidation ProcessImageValidation { get; private set; }
+
+        public IPhysicalTopology PhysicalTopology { get; private set; }
+
+        public Version CynorixVersion
+        {
+            get { return new Version(2, 1); }
+        }
+
+        public IProgressUi ShowProgress(string message, CancelEventHandler cancelCallback)
+        {
+            this.CancelAnswer = cancelCallback();
+            return null;
+        }
+
+        public MessageBoxResult ShowMessageBox(string messageBoxText) { throw new NotSupportedException(); }
+
+        public MessageBoxResult ShowMessageBox(string messageBoxText, string caption) { throw new NotSupportedException(); }
+
+        public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button) { throw new NotSupportedException(); }
+
+        public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon) { throw new NotSupportedException(); }
+
+        public MessageBoxResult ShowMessageBox(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult) { throw new NotSupportedException(); }
+
+        public IAsyncResult BeginOpenDtmUi(UiFunction function, AsyncCallback callback, object asyncState) { throw new NotSupportedException(); }
+
+        public void EndOpenDtmUi(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+
+        public IAsyncResult BeginCloseDtmUi(InvokeId invokeId, AsyncCallback callback, object asyncState) { throw new NotSupportedException(); }
+
+        public void EndCloseDtmUi(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+
+        public IAsyncResult BeginOpenDtmUiModal(UiFunction function, AsyncCallback callback, object asyncState) { throw new NotSupportedException(); }
+
+        public FunctionResult EndOpenDtmUiModal(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+    }
+
+    /// <summary>
+    /// Test double of the frame's storage: a dataset whose instance data is a dictionary.
+    /// </summary>
+    internal sealed class TestDataset : IDataset, IDataSubsetDictionary
+    {
+        private readonly Dictionary<string, IDataSubset> _subsets = new Dictionary<string, IDataSubset>();
+
+        public event TransactionStartedEventHandler TransactionStarted;
+
+        public event TransactionCommittedEventHandler TransactionCommitted;
+
+        public event TransactionClosedEventHandler TransactionClosed;
+
+        public Guid FormatId { get; set; }
+
+        public IDataSubsetDictionary InstanceData
+        {
+            get { return this; }
+        }
+
+        public IDataSubsetDictionary BulkData { get; private set; }
+
+        public IDataSubset this[string key]
+        {
+            get { return this._subsets[key]; }
+        }
+
+        public IDataSubset Add(string key, byte[] data)
+        {
+            return this.Add(key, data, null);
+        }
+
+        public IDataSubset Add(string key, byte[] data, string descriptor)
+        {
+            var subset = new Subset { Key = key, Descriptor = descriptor, Data = data };
+            this._subsets.Add(key, subset);
+            return subset;
+        }
+
+        public bool Remove(string key) { return this._subsets.Remove(key); }
+
+        public void Clear() { this._subsets.Clear(); }
+
+        public bool ContainsKey(string key) { return this._subsets.ContainsKey(key); }
+
+        public bool TryGetValue(string key, out IDataSubset dataSubset) { return this._subsets.TryGetValue(key, out dataSubset); }
+
+        public IEnumerator<KeyValuePair<string, IDataSubset>> GetEnumerator() { return this._subsets.GetEnumerator(); }
+
+        IEnumerator IEnumerable.GetEnumerator() { return this.GetEnumerator(); }
+
+        public LockResult StartTransaction() { throw new NotSupportedException(); }
+
+        public void CommitTransaction() { throw new NotSupportedException(); }
+
+        public void CloseTransaction(bool commitData) { throw new NotSupportedException(); }
+
+        private sealed class Subset : IDataSubset
+        {
+            public string Key { get; set; }
+
+            public string Descriptor { get; set; }
+
+            public byte[] Data { get; set; }
+
+            public byte[] ReadData() { return this.Data; }
+
+            public void WriteData(byte[] data) { this.Data = data; }
+        }
+    }
+
+    /// <summary>
+    /// Test double of DTM objects that call the delegates they are handed at once, or fail with an exception no formatter can carry.
+    /// </summary>
+    internal sealed class CallingBack : ICommunication, ISubscription, IDtmUiFunction, IProgressUi
+    {
+        public string DtmSystemGuiLabel { get; set; }
+
+        public TraceEventType TraceLevel { get; set; }
+
+        public IAsyncResult BeginConnect(ConnectRequest request, AbortCallback abortCallback, ProgressCallback progress, AsyncCallback callback, object asyncState)
+        {
+            abortCallback(new AbortMessage());
+            return Task.FromResult(0);
+        }
+
+        public IAsyncResult BeginSubscriptionInitialization(SubscribeRequest request, ProgressCallback progress, SubscriptionCallback subscriptionCallback, AsyncCallback callback, object asyncState)
+        {
+            subscriptionCallback(new TransactionResponse());
+            return Task.FromResult(0);
+        }
+
+        public IAsyncResult BeginInit(string dtmRootPath, int functionId, string initData, TypeInfo dtmTypeInfo, IDtmUiMessaging dtmUiMessaging, UserInfo userInfo, IFrame frame, CloseMeRequestHandler closeMeRequestCallback, Guid invokeId, bool showIdentificationArea, ProgressCallback progress, AsyncCallback callback, object asyncState)
+        {
+            closeMeRequestCallback();
+            return Task.FromResult(0);
+        }
+
+        public void UpdateProgress(ProgressInfo progressInfo)
+        {
+            throw new UnserializableException("The display is gone at " + progressInfo.Percentage + " %.");
+        }
+
+        public void CancelConnect(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+
+        public ConnectResponse EndConnect(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+
+        public IAsyncResult BeginCommunicationRequest(CynorixList<TransactionRequest> request, Guid communicationReference, ProgressCallback<CynorixList<TransactionResponse>> progress, AsyncCallback callback, object asyncState) { throw new NotSupportedException(); }
+
+        public void CancelCommunicationRequest(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+
+        public CynorixList<TransactionResponse> EndCommunicationRequest(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+
+        public IAsyncResult BeginDisconnect(DisconnectRequest request, ProgressCallback progress, AsyncCallback callback, object asyncState) { throw new NotSupportedException(); }
+
+        public DisconnectResponse EndDisconnect(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+
+        public SubscribeResponse EndSubscriptionInitialization(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+
+        public IAsyncResult BeginSubscriptionTermination(UnsubscribeRequest request, ProgressCallback progress, AsyncCallback callback, object asyncState) { throw new NotSupportedException(); }
+
+        public UnsubscribeResponse EndSubscriptionTermination(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+
+        public void EndInit(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+
+        public IAsyncResult BeginClose(ProgressCallback progress, AsyncCallback callback, object asyncState) { throw new NotSupportedException(); }
+
+        public FunctionResult EndClose(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+
+        /// <summary>
+        /// Not serializable: the binary formatter cannot carry it to the other side.
+        /// </summary>
+        internal sealed class UnserializableException : Exception
+        {
+            public UnserializableException(string message)
+                : base(message)
+            {
+            }
+        }
+    }
+}
