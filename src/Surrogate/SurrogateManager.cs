@@ -22,6 +22,8 @@ namespace Cynorix.ClrExtension.Surrogate
     internal class SurrogateManager : TransporterServer, ISurrogateManager
     {
         private readonly ManagedObjectTable _managedObjectTable;
+        private readonly object _windowsLock = new object();
+        private SurrogateWindows _windows;
         private CultureInfo _uiCulture;
 
         public SurrogateManager()
@@ -32,6 +34,20 @@ namespace Cynorix.ClrExtension.Surrogate
         public string InteractionManagerConfiguration { get; private set; }
 
         public string AppDomainExtensionConfiguration { get; private set; }
+
+        /// <summary>
+        /// The UI thread and its windows, started with the first window request.
+        /// </summary>
+        private SurrogateWindows Windows
+        {
+            get
+            {
+                lock (this._windowsLock)
+                {
+                    return this._windows ?? (this._windows = new SurrogateWindows());
+                }
+            }
+        }
 
         void IGenericInvocation.InvokeDispose(ObjectReference target)
         {
@@ -55,9 +71,38 @@ namespace Cynorix.ClrExtension.Surrogate
             return this._managedObjectTable.AddLocalObject((IDtm)this.CreateObject(objectLoadingInfo));
         }
 
+        /// <summary>
+        /// Registers the UI function under the most specific kind it has, so that the frame gets the matching proxy.
+        /// </summary>
         public ObjectReference LoadDtmUi(DtmObjectLoadingInfo objectLoadingInfo)
         {
-            return this._managedObjectTable.AddLocalObject((IDtmUiFunction)this.CreateObject(objectLoadingInfo));
+            var uiFunction = (IDtmUiFunction)this.CreateObject(objectLoadingInfo);
+            if (uiFunction is IDtmUiFunctionDualMode)
+            {
+                return this._managedObjectTable.AddLocalObject((IDtmUiFunctionDualMode)uiFunction);
+            }
+
+            if (uiFunction is IDtmUiCommandFunction)
+            {
+                return this._managedObjectTable.AddLocalObject((IDtmUiCommandFunction)uiFunction);
+            }
+
+            if (uiFunction is IDtmUiFunctionNonModal)
+            {
+                return this._managedObjectTable.AddLocalObject((IDtmUiFunctionNonModal)uiFunction);
+            }
+
+            if (uiFunction is IDtmUiFunctionModal)
+            {
+                return this._managedObjectTable.AddLocalObject((IDtmUiFunctionModal)uiFunction);
+            }
+
+            if (uiFunction is IDtmUiControlFunction)
+            {
+                return this._managedObjectTable.AddLocalObject((IDtmUiControlFunction)uiFunction);
+            }
+
+            return this._managedObjectTable.AddLocalObject(uiFunction);
         }
 
         public ObjectReference LoadDtmInfoBuilder(DtmObjectLoadingInfo objectLoadingInfo)
@@ -72,22 +117,23 @@ namespace Cynorix.ClrExtension.Surrogate
 
         public HostWindowReference CreateHostWindow(HostWindowConfiguration hostWindowConfiguration, ObjectReference closeRequestHandler, ObjectReference dtmUiFunctionRef, ObjectReference uiStatusRef)
         {
-            throw new NotSupportedException();
+            var uiFunction = this._managedObjectTable.GetObject<IDtmUiControlFunction>(dtmUiFunctionRef);
+            return this.Windows.CreateHostWindow(uiFunction, reference => this.RequestClose(closeRequestHandler, reference));
         }
 
         public IntPtr ShowHostWindow(HostWindowReference hostWindowReference)
         {
-            throw new NotSupportedException();
+            return this.Windows.ShowHostWindow(hostWindowReference);
         }
 
         public IntPtr CreateClientWindow(ObjectReference dtmUiFunctionRef)
         {
-            throw new NotSupportedException();
+            return this.Windows.CreateClientWindow(this._managedObjectTable.GetObject<IDtmUiControlFunction>(dtmUiFunctionRef));
         }
 
         public void CloseDtmUserInterface(HostWindowReference hostWindowReference)
         {
-            throw new NotSupportedException();
+            this.Windows.CloseHostWindow(hostWindowReference);
         }
 
         public void ChangeCulture(CultureInfo culture)
@@ -101,6 +147,14 @@ namespace Cynorix.ClrExtension.Surrogate
             if (disposing)
             {
                 this._managedObjectTable.Dispose();
+                lock (this._windowsLock)
+                {
+                    if (this._windows != null)
+                    {
+                        this._windows.Dispose();
+                        this._windows = null;
+                    }
+                }
             }
 
             base.Dispose(disposing);
@@ -171,7 +225,42 @@ namespace Cynorix.ClrExtension.Surrogate
                 return new LoadStaticFunctionResponse { StaticFunctionReference = reference, ResolvedDtmRootPath = loadStaticFunctionRequest.LoadingInfo.DtmRootPath };
             }
 
+            var createHostWindowRequest = request as CreateHostWindowRequest;
+            if (createHostWindowRequest != null)
+            {
+                var reference = this.CreateHostWindow(createHostWindowRequest.WindowConfiguration, createHostWindowRequest.CloseRequestHandler, createHostWindowRequest.DtmUiFunction, createHostWindowRequest.UiStatus);
+                return new CreateHostWindowResponse { WindowReference = reference };
+            }
+
+            var showHostWindowRequest = request as ShowHostWindowRequest;
+            if (showHostWindowRequest != null)
+            {
+                return new ShowHostWindowResponse { WindowHandle = this.ShowHostWindow(showHostWindowRequest.WindowReference).ToInt64() };
+            }
+
+            var createClientWindowRequest = request as CreateClientWindowRequest;
+            if (createClientWindowRequest != null)
+            {
+                return new CreateClientWindowResponse { WindowHandle = this.CreateClientWindow(createClientWindowRequest.DtmUiFunction).ToInt64() };
+            }
+
+            var closeRequest = request as CloseDtmUserInterfaceRequest;
+            if (closeRequest != null)
+            {
+                this.CloseDtmUserInterface(closeRequest.WindowReference);
+                return new CloseDtmUserInterfaceResponse();
+            }
+
             throw new NotSupportedException(string.Format(CultureInfo.InvariantCulture, "The surrogate does not serve {0}.", request.GetType().Name));
+        }
+
+        /// <summary>
+        /// Calls the frame's HostWindowCloseRequest delegate.
+        /// </summary>
+        private void RequestClose(ObjectReference closeRequestHandler, HostWindowReference windowReference)
+        {
+            var method = new MethodReference(MethodType.Callback, null, new[] { typeof(HostWindowReference).AssemblyQualifiedName });
+            ((IGenericInvocation)this).InvokeMethod(closeRequestHandler, method, new[] { ParameterCarrier.Create(windowReference) });
         }
 
         private static void SetUiCulture(string uiCulture)

@@ -3,6 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
+using Cynorix.ClrExtension.Common;
+using IUiHost = Cynorix.ClrExtension.Common.Proxy.IUiHost;
+using IUiHostWindow = Cynorix.ClrExtension.Common.Proxy.IUiHostWindow;
+using IUiHostWindow2 = Cynorix.ClrExtension.Common.Proxy.IUiHostWindow2;
 using Cynorix.Communication;
 using Cynorix.Dtm;
 using Cynorix.Dtm.Functions;
@@ -67,6 +71,54 @@ namespace Cynorix.ClrExtension.Tests
         public IAsyncResult BeginOpenDtmUiModal(UiFunction function, AsyncCallback callback, object asyncState) { throw new NotSupportedException(); }
 
         public FunctionResult EndOpenDtmUiModal(IAsyncResult asyncResult) { throw new NotSupportedException(); }
+    }
+
+    /// <summary>
+    /// Test double of a frame's provider of windows for DTM user interfaces: one window that hosts window handles.
+    /// </summary>
+    internal sealed class TestUiHost : IUiHost, IUiHostWindow2
+    {
+        public event Action UiControlLoaded;
+
+        public event Action UiCloseRequest;
+
+        public IntPtr HostedWindow { get; private set; }
+
+        public bool ForceClosed { get; private set; }
+
+        public bool SupportsHwndHosting
+        {
+            get { return true; }
+        }
+
+        public IUiHostWindow CreateWindow(HostWindowConfiguration configuration, IUiStatusFacade uiStatus, IStandardActions standardActions, IApplicationSpecificActions applicationSpecificActions)
+        {
+            return this;
+        }
+
+        public void HostHwnd(IntPtr windowHandle)
+        {
+            this.HostedWindow = windowHandle;
+        }
+
+        public void HostWpfControl(UIElement control)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void ForceClose()
+        {
+            this.ForceClosed = true;
+        }
+
+        /// <summary>
+        /// What a person's actions make the window report: its control loaded, then a request to close.
+        /// </summary>
+        public void RaiseLoadedAndCloseRequest()
+        {
+            this.UiControlLoaded?.Invoke();
+            this.UiCloseRequest?.Invoke();
+        }
     }
 
     /// <summary>
@@ -141,9 +193,10 @@ namespace Cynorix.ClrExtension.Tests
     }
 
     /// <summary>
-    /// Test double of DTM objects that call the delegates they are handed at once, or fail with an exception no formatter can carry.
+    /// Test double of DTM objects that call the delegates they are handed at once, fail with an exception no formatter
+    /// can carry, or make an empty control.
     /// </summary>
-    internal sealed class CallingBack : ICommunication, ISubscription, IDtmUiFunction, IProgressUi
+    internal sealed class CallingBack : ICommunication, ISubscription, IDtmUiControlFunction, IProgressUi
     {
         public string DtmSystemGuiLabel { get; set; }
 
@@ -171,6 +224,16 @@ namespace Cynorix.ClrExtension.Tests
         {
             throw new UnserializableException("The display is gone at " + progressInfo.Percentage + " %.");
         }
+
+        /// <summary>
+        /// An empty panel, which prefers no size.
+        /// </summary>
+        public object CreateControl()
+        {
+            return new System.Windows.Forms.Panel { Size = new System.Drawing.Size(200, 100) };
+        }
+
+        public void ControlLoaded() { throw new NotSupportedException(); }
 
         public void CancelConnect(IAsyncResult asyncResult) { throw new NotSupportedException(); }
 

@@ -42,7 +42,7 @@ namespace Cynorix.ClrExtension.Tests
         /// <summary>
         /// The frame's way to the surrogate.
         /// </summary>
-        public IGenericInvocation ToSurrogate
+        public ISurrogateManager ToSurrogate
         {
             get { return this._frameChannel; }
         }
