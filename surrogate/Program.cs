@@ -1,5 +1,7 @@
+using System;
 using System.Globalization;
 using System.Threading;
+using Cynorix.ClrExtension.Common.Proxy;
 using Cynorix.ClrExtension.Common.Transporters;
 
 namespace Cynorix.ClrExtension.Surrogate
@@ -7,13 +9,13 @@ namespace Cynorix.ClrExtension.Surrogate
     internal static class Program
     {
         /// <summary>
-        /// Arguments: the pipe id, the frame's UI culture and its DPI awareness.
+        /// Arguments: the pipe id, the frame's UI culture and its DPI awareness, which the surrogate takes on where Windows lets it.
         /// </summary>
         private static int Main(string[] args)
         {
             if (args.Length < 2)
             {
-                System.Console.Error.WriteLine("Usage: Cynorix.ClrExtension.Surrogate <id> <culture> [<dpi awareness>]");
+                Console.Error.WriteLine("Usage: Cynorix.ClrExtension.Surrogate <id> <culture> [<dpi awareness>]");
                 return 1;
             }
 
@@ -21,6 +23,11 @@ namespace Cynorix.ClrExtension.Surrogate
             var culture = CultureInfo.GetCultureInfo(args[1]);
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = culture;
             Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = culture;
+            NativeMethods.ProcessDpiAwareness dpiAwareness;
+            if (args.Length > 2 && Enum.TryParse(args[2], out dpiAwareness))
+            {
+                NativeMethods.SafeSetProcessDpiAwareness(dpiAwareness);
+            }
 
             using (var surrogateManager = new SurrogateManager())
             {

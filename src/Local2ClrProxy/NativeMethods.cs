@@ -31,10 +31,28 @@ namespace Cynorix.ClrExtension.Common.Proxy
         /// </summary>
         internal static bool SafeGetProcessDpiAwareness(out ProcessDpiAwareness awareness)
         {
-            awareness = ProcessDpiAwareness.DpiUnaware;
+            var value = ProcessDpiAwareness.DpiUnaware;
+            var found = CallIfPresent(() => GetProcessDpiAwareness(IntPtr.Zero, out value));
+            awareness = value;
+            return found;
+        }
+
+        /// <summary>
+        /// SetProcessDpiAwareness of shcore.dll; false where the function is missing.
+        /// </summary>
+        internal static bool SafeSetProcessDpiAwareness(ProcessDpiAwareness awareness)
+        {
+            return CallIfPresent(() => SetProcessDpiAwareness(awareness));
+        }
+
+        /// <summary>
+        /// Calls a function that returns an HRESULT: true for S_OK, false for an error or where the function is missing.
+        /// </summary>
+        private static bool CallIfPresent(Func<int> call)
+        {
             try
             {
-                return GetProcessDpiAwareness(IntPtr.Zero, out awareness) == 0;
+                return call() == 0;
             }
             catch (DllNotFoundException)
             {
@@ -48,5 +66,8 @@ namespace Cynorix.ClrExtension.Common.Proxy
 
         [DllImport("shcore.dll")]
         private static extern int GetProcessDpiAwareness(IntPtr hProcess, out ProcessDpiAwareness value);
+
+        [DllImport("shcore.dll")]
+        private static extern int SetProcessDpiAwareness(ProcessDpiAwareness value);
     }
 }

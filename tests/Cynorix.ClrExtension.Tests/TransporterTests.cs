@@ -38,17 +38,17 @@ namespace Cynorix.ClrExtension.Tests
         }
 
         [Fact]
-        public void RequestsInFlightOnTwoThreadsEachGetTheirOwnResponse()
+        public async Task RequestsInFlightOnTwoThreadsEachGetTheirOwnResponse()
         {
             var bothArrived = new CountdownEvent(2);
             var client = EchoTransporter.CreatePair(bothArrived);
 
-            var first = Task.Run(() => client.Send(new EchoRequest { Value = 1 }));
-            var second = Task.Run(() => client.Send(new EchoRequest { Value = 2 }));
+            var responses = await Task.WhenAll(
+                Task.Run(() => client.Send(new EchoRequest { Value = 1 })),
+                Task.Run(() => client.Send(new EchoRequest { Value = 2 })));
 
-            Assert.Equal(10, first.Result.Value);
-            Assert.Equal(20, second.Result.Value);
-            Assert.True(first.Result.HandledTogether && second.Result.HandledTogether);
+            Assert.Equal(new[] { 10, 20 }, responses.Select(response => response.Value));
+            Assert.All(responses, response => Assert.True(response.HandledTogether));
         }
 
         [Fact]
