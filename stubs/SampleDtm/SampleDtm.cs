@@ -20,7 +20,6 @@ namespace SampleVendor.Dtm
     {
         private readonly Dictionary<string, byte[]> _parameters = new Dictionary<string, byte[]>();
         private IFrame _frame;
-        private OnlineState _onlineState;
 
         public event ActiveTypeChangedEventHandler ActiveTypeChanged;
 
@@ -94,13 +93,10 @@ namespace SampleVendor.Dtm
 
         public TraceEventType TraceLevel { get; set; }
 
-        public string DtmRootPath { get; private set; }
-
         public bool IsDisposed { get; private set; }
 
         public void Init(string dtmRootPath, string dtmInitData, Guid dtmSystemTag, UserInfo userInfo, IFrame frame)
         {
-            this.DtmRootPath = dtmRootPath;
             this.DtmSystemGuiLabel = dtmInitData;
             this.DtmSystemTag = dtmSystemTag;
             this._frame = frame;
@@ -248,7 +244,6 @@ namespace SampleVendor.Dtm
 
         private void SetOnlineState(OnlineState onlineState)
         {
-            this._onlineState = onlineState;
             var handler = this.OnlineStateChanged;
             if (handler != null)
             {
