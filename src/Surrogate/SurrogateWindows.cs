@@ -49,7 +49,6 @@ namespace Cynorix.ClrExtension.Surrogate
                     }
                 };
                 this._hostWindows.Add(reference.Id, window);
-                return window;
             });
             return reference;
         }
@@ -72,7 +71,6 @@ namespace Cynorix.ClrExtension.Surrogate
                 this._hostWindows.Remove(reference.Id);
                 window.Close();
                 window.Dispose();
-                return window;
             });
         }
 
@@ -96,7 +94,6 @@ namespace Cynorix.ClrExtension.Surrogate
             {
                 this._hostWindows.Clear();
                 Application.ExitThread();
-                return this;
             });
         }
 
@@ -107,6 +104,11 @@ namespace Cynorix.ClrExtension.Surrogate
             control.Dock = DockStyle.Fill;
             window.Controls.Add(control);
             return window;
+        }
+
+        private void OnUiThread(Action action)
+        {
+            this._uiThread.Invoke(action);
         }
 
         private T OnUiThread<T>(Func<T> action)
