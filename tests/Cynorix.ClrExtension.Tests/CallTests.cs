@@ -11,6 +11,7 @@ using Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies;
 using Cynorix.ClrExtension.Exceptions;
 using Cynorix.Communication;
 using Cynorix.Dtm;
+using Cynorix.Dtm.Functions;
 using Cynorix.Dtm.Ui;
 using Cynorix.Frame;
 using Cynorix.Frame.Ui;
@@ -74,11 +75,14 @@ namespace Cynorix.ClrExtension.Tests
             {
                 var dtm = sides.Frame.LoadDtm(SurrogateTests.LoadingInfo<SampleDtm>());
                 var progressUi = sides.Expose<IProgressUi>(new CallingBack());
+                var function = sides.Frame.LoadStaticFunction(SurrogateTests.LoadingInfo<SampleStaticFunction>());
 
                 var rethrown = Assert.Throws<ArgumentNullException>(() => dtm.LoadData(null, false, null));
+                var refusedBegin = Assert.Throws<ArgumentOutOfRangeException>(() => function.BeginExecute(2, new CynorixList<FunctionArgument>(), null, null, null));
                 var undeserializable = Assert.Throws<ClrExtensionException>(() => progressUi.UpdateProgress(new ProgressInfo { Percentage = 40 }));
 
                 Assert.Equal(new ArgumentNullException("dataset").Message, rethrown.Message);
+                Assert.Equal(new ArgumentOutOfRangeException("functionId", 2, "The sample offers function 1 only.").Message, refusedBegin.Message);
                 Assert.Contains("UnserializableException", undeserializable.Message);
                 Assert.Contains("The display is gone at 40 %.", undeserializable.Message);
             }

@@ -733,7 +733,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
         }
         catch (Exception e)
         {
-          return CreateInvokeResult(e);
+          return CreateInvokeResult(e.InnerException ?? e);
         }
       }
       else
