@@ -20,13 +20,17 @@ namespace Cynorix.ClrExtension.Surrogate
             }
 
             var id = args[0];
-            var culture = CultureInfo.GetCultureInfo(args[1]);
+            var culture = args[1] == CultureInfo.InvariantCulture.TwoLetterISOLanguageName ? CultureInfo.InvariantCulture : CultureInfo.GetCultureInfo(args[1]);
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = culture;
             Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = culture;
             NativeMethods.ProcessDpiAwareness dpiAwareness;
             if (args.Length > 2 && Enum.TryParse(args[2], out dpiAwareness))
             {
                 NativeMethods.SafeSetProcessDpiAwareness(dpiAwareness);
+            }
+            else if (args.Length > 2 && args[2] == "IsDpiAware")
+            {
+                NativeMethods.SetProcessDPIAware();
             }
 
             using (var surrogateManager = new SurrogateManager())

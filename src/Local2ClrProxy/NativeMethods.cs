@@ -26,6 +26,10 @@ namespace Cynorix.ClrExtension.Common.Proxy
         [return: MarshalAs(UnmanagedType.Bool)]
         internal static extern bool IsProcessDPIAware();
 
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        internal static extern bool SetProcessDPIAware();
+
         /// <summary>
         /// GetProcessDpiAwareness of shcore.dll (Windows 8.1 and later); false where the function is missing.
         /// </summary>
