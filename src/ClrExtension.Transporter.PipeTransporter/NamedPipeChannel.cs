@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.IO.Pipes;
 using Cynorix.ClrExtension.Common.Messages;
 
@@ -137,7 +138,17 @@ namespace Cynorix.ClrExtension.Common.Transporters.NamedPipeTransporters
 
         private void OnReadComplete(IAsyncResult asyncResult)
         {
-            int readByteCount = this._pipeStream.EndRead(asyncResult);
+            int readByteCount;
+            try
+            {
+                readByteCount = this._pipeStream.EndRead(asyncResult);
+            }
+            catch (Exception e) when (e is ObjectDisposedException || e is OperationCanceledException || e is IOException)
+            {
+                // The channel was disposed or the pipe broke while the read was pending.
+                readByteCount = 0;
+            }
+
             if (readByteCount == 0)
             {
                 // An empty message was returned, so the pipe is broken.

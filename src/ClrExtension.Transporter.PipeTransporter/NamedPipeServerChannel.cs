@@ -135,7 +135,17 @@ namespace Cynorix.ClrExtension.Common.Transporters.NamedPipeTransporters
 
         private void OnClientConnected(IAsyncResult asyncResult)
         {
-            this._serverStream.EndWaitForConnection(asyncResult);
+            lock (this._serverStreamLock)
+            {
+                if (this._serverStream == null)
+                {
+                    // Shutdown disposed the stream while the server was waiting for a client.
+                    return;
+                }
+
+                this._serverStream.EndWaitForConnection(asyncResult);
+            }
+
             this._clientConnected = true;
 
             if (this._listeningRequested)
