@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
+using Cynorix.ClrExtension.Common;
 using Cynorix.ClrExtension.Common.Messages;
 using Cynorix.ClrExtension.Common.ObjectManagement;
 using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
@@ -14,6 +15,7 @@ using Cynorix.Dtm;
 using Cynorix.Dtm.Functions;
 using Cynorix.Dtm.Ui;
 using Cynorix.Frame;
+using Cynorix.Frame.Storage;
 using Cynorix.Frame.Ui;
 using SampleVendor.Dtm;
 using Xunit;
@@ -80,11 +82,15 @@ namespace Cynorix.ClrExtension.Tests
                 var rethrown = Assert.Throws<ArgumentNullException>(() => dtm.LoadData(null, false, null));
                 var refusedBegin = Assert.Throws<ArgumentOutOfRangeException>(() => function.BeginExecute(2, new CynorixList<FunctionArgument>(), null, null, null));
                 var undeserializable = Assert.Throws<ClrExtensionException>(() => progressUi.UpdateProgress(new ProgressInfo { Percentage = 40 }));
+                var refusedSet = Assert.Throws<ArgumentException>(() => sides.Expose<IDataset>(new TestDataset()).FormatId = Guid.Empty);
+                var lazyEntries = sides.Expose<IEnumerable<KeyValuePair<string, IDataSubset>>>(new TestDataset().Select(entry => entry)).GetEnumerator();
+                Assert.Throws<NotSupportedException>(() => lazyEntries.Reset());
 
                 Assert.Equal(new ArgumentNullException("dataset").Message, rethrown.Message);
                 Assert.Equal(new ArgumentOutOfRangeException("functionId", 2, "The sample offers function 1 only.").Message, refusedBegin.Message);
                 Assert.Contains("UnserializableException", undeserializable.Message);
                 Assert.Contains("The display is gone at 40 %.", undeserializable.Message);
+                Assert.Equal(new ArgumentException("A dataset needs a format.", "value").Message, refusedSet.Message);
             }
         }
 
@@ -103,6 +109,16 @@ namespace Cynorix.ClrExtension.Tests
                 dtm.DisableCommunication();
 
                 Assert.Equal(OnlineState.Online, Assert.Single(states));
+
+                var status = new TestUiStatus();
+                var statusOnSurrogateSide = (IUiStatusFacade)sides.SurrogateTable.GetOrAddRemoteObject(sides.FrameTable.AddLocalObject<IUiStatusFacade>(status));
+                var keptAliveBefore = RemoteProxyBase.GetKeepAliveProxies();
+                statusOnSurrogateSide.DeviceStatusChanged += deviceStatus => { };
+                statusOnSurrogateSide.OnlineStateChanged += handler;
+                statusOnSurrogateSide.OnlineStateChanged -= handler;
+
+                Assert.DoesNotContain((RemoteProxyBase)statusOnSurrogateSide, keptAliveBefore);
+                Assert.Contains((RemoteProxyBase)statusOnSurrogateSide, RemoteProxyBase.GetKeepAliveProxies());
             }
         }
 

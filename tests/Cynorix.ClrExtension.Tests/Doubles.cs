@@ -9,6 +9,7 @@ using IUiHostWindow = Cynorix.ClrExtension.Common.Proxy.IUiHostWindow;
 using IUiHostWindow2 = Cynorix.ClrExtension.Common.Proxy.IUiHostWindow2;
 using Cynorix.Communication;
 using Cynorix.Dtm;
+using Cynorix.Dtm.DataAccess;
 using Cynorix.Dtm.Functions;
 using Cynorix.Dtm.Ui;
 using Cynorix.Frame;
@@ -122,11 +123,48 @@ namespace Cynorix.ClrExtension.Tests
     }
 
     /// <summary>
-    /// Test double of the frame's storage: a dataset whose instance data is a dictionary.
+    /// Test double of the status that a frame's window shows for a DTM.
+    /// </summary>
+    internal sealed class TestUiStatus : IUiStatusFacade
+    {
+        public event OnlineStateChangedEventHandler OnlineStateChanged;
+
+        public event CommunicationInProgressChangedEventHandler CommunicationInProgressChanged;
+
+        public event ModifiedInDtmChangedEventHandler ModifiedInDtmChanged;
+
+        public event ModifiedInDeviceChangedEventHandler ModifiedInDeviceChanged;
+
+        public event DataSourceChangedHandler DataSourceChanged;
+
+        public event ParametersSummaryStateChangedHandler ParametersSummaryStateChanged;
+
+        public event ServiceModeActiveChangedHandler ServiceModeActiveChanged;
+
+        public event DeviceStatusChangedEventHandler DeviceStatusChanged;
+
+        public bool IsCommunicationAllowed { get; private set; }
+
+        public OnlineState OnlineState { get; private set; }
+
+        public bool CommunicationInProgress { get; private set; }
+
+        public DataSource DataSource { get; private set; }
+
+        public ModificationInDtm ModifiedInDtm { get; private set; }
+
+        public ParametersSummaryState ParameterSummaryState { get; private set; }
+
+        public bool ServiceModeIsActive { get; private set; }
+    }
+
+    /// <summary>
+    /// Test double of the frame's storage: a dataset whose instance data is a dictionary, and which needs a format.
     /// </summary>
     internal sealed class TestDataset : IDataset, IDataSubsetDictionary
     {
         private readonly Dictionary<string, IDataSubset> _subsets = new Dictionary<string, IDataSubset>();
+        private Guid _formatId = Guid.NewGuid();
 
         public event TransactionStartedEventHandler TransactionStarted;
 
@@ -134,7 +172,23 @@ namespace Cynorix.ClrExtension.Tests
 
         public event TransactionClosedEventHandler TransactionClosed;
 
-        public Guid FormatId { get; set; }
+        public Guid FormatId
+        {
+            get
+            {
+                return this._formatId;
+            }
+
+            set
+            {
+                if (value == Guid.Empty)
+                {
+                    throw new ArgumentException("A dataset needs a format.", "value");
+                }
+
+                this._formatId = value;
+            }
+        }
 
         public IDataSubsetDictionary InstanceData
         {

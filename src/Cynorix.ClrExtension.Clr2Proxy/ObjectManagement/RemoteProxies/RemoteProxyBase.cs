@@ -49,7 +49,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
         {
             lock (KeepAliveLock)
             {
-                return new ReadOnlyCollection<RemoteProxyBase>(KeepAliveProxies.Values);
+                return new ReadOnlyCollection<RemoteProxyBase>(new List<RemoteProxyBase>(KeepAliveProxies.Values));
             }
         }
 
@@ -547,7 +547,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
         protected void InvokeSynchroneousMethodVoidOnInterface<TInterface>(string methodName)
         {
             var methodReference = new MethodReference(MethodType.Normal, methodName, null, typeof(TInterface).AssemblyQualifiedName);
-            this.RemoteInvocation.InvokeMethod(this.ObjectReference, methodReference, null);
+            ProcessInvokeResult(this.RemoteInvocation.InvokeMethod(this.ObjectReference, methodReference, null));
         }
 
         protected TReturnValue InvokeSynchroneousMethodOnInterface<TReturnValue, TInterface>(string methodName)
@@ -589,7 +589,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
                 new[] { typeof(TPropertyType).AssemblyQualifiedName });
             var valueCarrier = this.ManagedObjectTable.WrapArgument(value);
 
-            this.RemoteInvocation.InvokeMethod(this.ObjectReference, methodReference, new[] { valueCarrier });
+            ProcessInvokeResult(this.RemoteInvocation.InvokeMethod(this.ObjectReference, methodReference, new[] { valueCarrier }));
         }
 
         protected TReturnValue ProcessReturnValue<TReturnValue>(ParameterCarrier returnValueCarrier)

@@ -443,7 +443,8 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
                 || _modifiedInDeviceChanged != null
                 || _dataSourceChanged != null
                 || _parametersSummaryStateChanged != null
-                || _serviceModeActiveChanged != null;
+                || _serviceModeActiveChanged != null
+                || _deviceStatusChanged != null;
         }
     }
 }
