@@ -119,6 +119,10 @@ namespace Cynorix.ClrExtension.Tests
 
                 Assert.DoesNotContain((RemoteProxyBase)statusOnSurrogateSide, keptAliveBefore);
                 Assert.Contains((RemoteProxyBase)statusOnSurrogateSide, RemoteProxyBase.GetKeepAliveProxies());
+
+                var deeplyInherited = sides.SurrogateTable.AddLocalObject<ITestDeviceStatusView>(status);
+                var connected = sides.ToSurrogate.InvokeMethod(deeplyInherited, new MethodReference(MethodType.Normal, RemoteProxyBase.MethodConnectRemoteEvents), null);
+                Assert.Null(connected.Exception);
             }
         }
 

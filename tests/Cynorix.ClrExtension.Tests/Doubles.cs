@@ -123,9 +123,10 @@ namespace Cynorix.ClrExtension.Tests
     }
 
     /// <summary>
-    /// Test double of the status that a frame's window shows for a DTM.
+    /// Test double of the status that a frame's window shows for a DTM. It also stands under an interface whose event is
+    /// declared two levels of inheritance down.
     /// </summary>
-    internal sealed class TestUiStatus : IUiStatusFacade
+    internal sealed class TestUiStatus : IUiStatusFacade, ITestDeviceStatusView
     {
         public event OnlineStateChangedEventHandler OnlineStateChanged;
 
@@ -156,6 +157,19 @@ namespace Cynorix.ClrExtension.Tests
         public ParametersSummaryState ParameterSummaryState { get; private set; }
 
         public bool ServiceModeIsActive { get; private set; }
+    }
+
+    public interface ITestDeviceStatusSource
+    {
+        event DeviceStatusChangedEventHandler DeviceStatusChanged;
+    }
+
+    public interface ITestDeviceStatusDisplay : ITestDeviceStatusSource
+    {
+    }
+
+    public interface ITestDeviceStatusView : ITestDeviceStatusDisplay
+    {
     }
 
     /// <summary>

@@ -729,7 +729,10 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
             return CreateInvokeResult(new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "The call to the asynchronous begin method {0} returned NULL.", info.Name)));
           }
 
-          this._incomingAsyncCalls.Add(method.AsyncResultReference, asyncResult);
+          lock (this._asyncCallsLock)
+          {
+            this._incomingAsyncCalls.Add(method.AsyncResultReference, asyncResult);
+          }
         }
         catch (Exception e)
         {

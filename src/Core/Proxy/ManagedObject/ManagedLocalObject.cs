@@ -151,6 +151,12 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
                 _eventHandlers.Add(eventInfo, eventHandler);
             }
 
+            // GetInterfaces lists the deeper interfaces too: only the top one walks them, so that each is connected once.
+            if (interfaceType != _interfaceType)
+            {
+                return;
+            }
+
             foreach (var nextInterface in interfaceType.GetInterfaces())
             {
                 ConnectEvents(nextInterface);
