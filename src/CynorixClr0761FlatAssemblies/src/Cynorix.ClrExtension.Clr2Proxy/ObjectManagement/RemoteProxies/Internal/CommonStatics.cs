@@ -1,3 +1,0 @@
-namespace Cynorix.ClrExtension.Common.Proxy
-{
-}
