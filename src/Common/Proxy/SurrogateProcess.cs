@@ -90,9 +90,8 @@ namespace Cynorix.ClrExtension.Common.Proxy
 			}
 
 			ObjectReference remoteCloseRequest = _managedObjectTable.AddLocalObject(closeRequestHandler);
-			HostWindowReference hostWindowRef = _surrogateManager.CreateHostWindow(hostWindowConfiguration, remoteCloseRequest,
+			return _surrogateManager.CreateHostWindow(hostWindowConfiguration, remoteCloseRequest,
 				remoteUiFunction.ObjectReference, remoteStatus);
-			return hostWindowRef;
 		}
 
 		public void ShowHostWindow(HostWindowReference hostWindowReference)
@@ -158,9 +157,9 @@ namespace Cynorix.ClrExtension.Common.Proxy
 			_managedObjectTable.LocalInvocation.InvokeDispose(target);
 		}
 
-		InvokeResult IGenericInvocation.InvokeMethod(ObjectReference target, MethodReference method, IEnumerable<ParameterCarrier> parameterEnvelopes)
+		InvokeResult IGenericInvocation.InvokeMethod(ObjectReference target, MethodReference method, IEnumerable<ParameterCarrier> parameterCarriers)
 		{
-			return _managedObjectTable.LocalInvocation.InvokeMethod(target, method, parameterEnvelopes);
+			return _managedObjectTable.LocalInvocation.InvokeMethod(target, method, parameterCarriers);
 		}
 
 		public void Dispose()
@@ -175,8 +174,8 @@ namespace Cynorix.ClrExtension.Common.Proxy
 		{
 			string id = Guid.NewGuid().ToString("D");
 
-			_shutdownSignal = new Semaphore(0, 1, "ShutdownSurrogateProcess_" + id);
-			using (Semaphore startWaiter = new Semaphore(0, 1, "SurrogateProcessStarted_" + id))
+			_shutdownSignal = new Semaphore(0, 1, Transporters.IpcConstants.ShutdownSurrogateProcessPrefix + id);
+			using (Semaphore startWaiter = new Semaphore(0, 1, Transporters.IpcConstants.SurrogateProcessStartedPrefix + id))
 			{
 				string currentCultureName = Thread.CurrentThread.CurrentUICulture.Name;
 				if (string.IsNullOrEmpty(currentCultureName))
