@@ -65,8 +65,7 @@ namespace Cynorix.ClrExtension.Common.Transporters
         {
             lock (this._syncRoot)
             {
-                var provider = GetChannelProvider();
-                this._clientChannel = provider.CreateClientChannel();
+                this._clientChannel = GetChannelProvider().CreateClientChannel();
                 this._clientChannel.Connect(this._serverId);
             }
         }

@@ -26,8 +26,7 @@ namespace Cynorix.ClrExtension.Common.Transporters.EnvelopeFormatters
             using (var stream = new MemoryStream())
             {
                 SerializeEnvelope(stream, envelope);
-                var message = stream.ToArray();
-                this.SendBinary(message);
+                this.SendBinary(stream.ToArray());
             }
         }
 

@@ -80,8 +80,7 @@ namespace Cynorix.ClrExtension.Common.Transporters.NamedPipeTransporters
 
             if (formatter != null)
             {
-                var transporterInfo = TransporterEnvelope.Package(message);
-                formatter.SendEnvelope(transporterInfo);
+                formatter.SendEnvelope(TransporterEnvelope.Package(message));
             }
         }
 
@@ -120,19 +119,17 @@ namespace Cynorix.ClrExtension.Common.Transporters.NamedPipeTransporters
             this._pipeStream.Write(buffer, offset, count);
         }
 
-        private void OnTransporterMessageReceived(TransporterEnvelope transporterInfo)
+        private void OnTransporterMessageReceived(TransporterEnvelope envelope)
         {
-            TransporterMessage message = transporterInfo.Unpackage();
+            TransporterMessage message = envelope.Unpackage();
 
             if (message is TransporterRequest)
             {
-                TransporterRequest request = (TransporterRequest)message;
-                this.OnRequestReceived(request);
+                this.OnRequestReceived((TransporterRequest)message);
             }
             else if (message is TransporterResponse)
             {
-                TransporterResponse response = (TransporterResponse)message;
-                this.OnResponseReceived(response);
+                this.OnResponseReceived((TransporterResponse)message);
             }
         }
 

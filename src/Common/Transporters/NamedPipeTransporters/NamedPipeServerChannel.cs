@@ -35,8 +35,8 @@ namespace Cynorix.ClrExtension.Common.Transporters.NamedPipeTransporters
         void ITransportChannel.StartListening(Action<TransporterRequest> requestCallback, Action<TransporterResponse> responseCallback)
         {
             Trace(@"StartListening");
-            this._requestCallback = ((requestCallback));
-            this._responseCallback = ((responseCallback));
+            this._requestCallback = requestCallback;
+            this._responseCallback = responseCallback;
 
             if (this._clientConnected)
             {
