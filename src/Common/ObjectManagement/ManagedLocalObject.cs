@@ -142,11 +142,11 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
                 generator.Emit(OpCodes.Ldloc_0);
                 generator.Emit(OpCodes.Ldloc_1);
                 Expression<Action<string, object[]>> call = (name, args) => EventHandler(name, args);
-                var expression = ((MethodCallExpression)((LambdaExpression)call).Body).Method;
-                generator.Emit(OpCodes.Call, expression);
+                var eventHandlerMethod = ((MethodCallExpression)call.Body).Method;
+                generator.Emit(OpCodes.Call, eventHandlerMethod);
                 generator.Emit(OpCodes.Ret);
 
-                var eventHandler = (Delegate)dynamicMethod.CreateDelegate(eventHandlerType, this);
+                var eventHandler = dynamicMethod.CreateDelegate(eventHandlerType, this);
                 eventInfo.AddEventHandler(LocalObject, eventHandler);
                 _eventHandlers.Add(eventInfo, eventHandler);
             }

@@ -51,8 +51,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
       this._incomingAsyncCalls = new Dictionary<Guid, IAsyncResult>();
       this._passThroughAsyncCalls = new Dictionary<Guid, IGenericInvocation>();
       this._stopCollectEvent = new AutoResetEvent(false);
-      var threadStart = new ThreadStart(this.CollectUnreferencedProxies);
-      this._collectorThread = new Thread(threadStart) { IsBackground = false, Priority = ThreadPriority.BelowNormal, Name = "Proxy Garbage Collector", CurrentUICulture = Thread.CurrentThread.CurrentUICulture };
+      this._collectorThread = new Thread(this.CollectUnreferencedProxies) { IsBackground = false, Priority = ThreadPriority.BelowNormal, Name = "Proxy Garbage Collector", CurrentUICulture = Thread.CurrentThread.CurrentUICulture };
       this._collectorThread.Start();
     }
 
@@ -134,8 +133,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
           }
           else
           {
-            var obj = ParameterCarrier.Resolve(carrier);
-            convertedParameters.Add(obj);
+            convertedParameters.Add(ParameterCarrier.Resolve(carrier));
           }
         }
       }
@@ -555,8 +553,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
         if (members.Length > 0) { return members; }
       }
 
-      var interfaces = interfaceType.GetInterfaces();
-      foreach (var inheritedInterfaceType in interfaces)
+      foreach (var inheritedInterfaceType in interfaceType.GetInterfaces())
       {
         members = FindInterfaceMembers(inheritedInterfaceType, memberType, bindingAttr, filter, filterCriteria);
         if (members.Length > 0) { return members; }
@@ -876,9 +873,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
             UserControl uc = (UserControl)element;
             if (!double.IsNaN(uc.Width) && !double.IsNaN(uc.Height) && uc.Width > 0 && uc.Height > 0)
             {
-                var width = (int)uc.Width;
-                var height = (int)uc.Height;
-                size = new Size(width, height);
+                size = new Size((int)uc.Width, (int)uc.Height);
             }
           }
         }
@@ -896,8 +891,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
       }
 
       var passThroughResult = passThroughInvoker.PassThroughInvoke(remoteProxy.ObjectReference, method, parameterCarriers, this._remoteInvocation);
-      var passThroughResultHandler = new PassThroughResultHandler(this);
-      passThroughResultHandler.Hanlde(passThroughResult);
+      new PassThroughResultHandler(this).Hanlde(passThroughResult);
       return passThroughResult.Result;
     }
 
@@ -950,8 +944,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
       this.TraceMot("New CollectUnreferencedProxies thread started.");
       while (!this._stopCollectEvent.WaitOne(ProxyCollectionSpan /* timeout */, true))
       {
-        var unreferencedProxies = this.GetUnreferencedProxies();
-        this.DeleteUnreferencedProxies(unreferencedProxies);
+        this.DeleteUnreferencedProxies(this.GetUnreferencedProxies());
       }
 
       this.TraceMot("CollectUnreferencedProxies thread stopped.");
@@ -1026,8 +1019,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
       }
 
       var originalResult = this._remoteInvocation.InvokeMethod(objectReference, method, parameterCarriers);
-      var passThroughResultBuilder = new PassThroughResultBuilder(this);
-      var result = passThroughResultBuilder.Build(originalResult);
+      var result = new PassThroughResultBuilder(this).Build(originalResult);
 
       // Remove after async call end
       if (method.MethodType == MethodType.AsyncEnd)

@@ -64,8 +64,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement.PassThroughInvocation
 
         private void AddIntermediateProxy(ObjectReference objectReference, object proxy)
         {
-            var intermediateProxyInfo = new IntermediateProxyInfo(objectReference, proxy);
-            _proxies.Add(intermediateProxyInfo);
+            _proxies.Add(new IntermediateProxyInfo(objectReference, proxy));
         }
     }
 }
