@@ -46,7 +46,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
 
         private KeyValuePair<TKey, TValue> ProcessCurrent(KeyValuePairCarrier current)
         {
-            TKey key = (TKey)(Object)ParameterCarrier.Resolve(current.Key);
+            TKey key = (TKey)ParameterCarrier.Resolve(current.Key);
             TValue value = default(TValue);
 
             ParameterCarrier valueObject = current.Value;

@@ -601,7 +601,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
 
             return (TReturnValue)(returnValueCarrier.IsObjectReference
                 ? this.ManagedObjectTable.GetOrAddRemoteObject(returnValueCarrier.ResolveObjectReference())
-                : (object)ParameterCarrier.Resolve(returnValueCarrier));
+                : ParameterCarrier.Resolve(returnValueCarrier));
         }
 
         [SuppressMessage(
