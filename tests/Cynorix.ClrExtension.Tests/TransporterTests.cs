@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Cynorix.ClrExtension.Common.Exceptions;
@@ -35,13 +37,19 @@ namespace Cynorix.ClrExtension.Tests
             Assert.All(packageSizes, size => Assert.InRange(size, 1, 8192));
             Assert.Equal("de-DE", ((ChangeCultureRequest)received[0]).CultureName);
             Assert.Equal(payload, ParameterCarrier.Resolve(((InvokeMethodRequest)received[1]).ParameterCarriers[0]));
+
+            var refusingReceiver = new PackageEnvelopeFormatter((buffer, offset, count) => { }, envelope => { throw new InvalidOperationException("Refused."); });
+            var refusedSender = new PackageEnvelopeFormatter((buffer, offset, count) => refusingReceiver.OnReceivedMessage(buffer.Skip(offset).Take(count).ToArray(), count), envelope => { });
+            Assert.Throws<InvalidOperationException>(() => refusedSender.SendEnvelope(TransporterEnvelope.Package(new InvokeMethodRequest(null, new MethodReference(MethodType.Normal, "Write"), new[] { ParameterCarrier.Create(payload) }))));
+            Assert.Empty((IDictionary)typeof(PackageEnvelopeFormatter).GetField("_readStreams", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(refusingReceiver));
         }
 
         [Fact]
         public async Task RequestsInFlightOnTwoThreadsEachGetTheirOwnResponse()
         {
             var bothArrived = new CountdownEvent(2);
-            var client = EchoTransporter.CreatePair(bothArrived);
+            InMemoryChannel serverEnd;
+            var client = EchoTransporter.CreatePair(bothArrived, out serverEnd);
 
             var responses = await Task.WhenAll(
                 Task.Run(() => client.Send(new EchoRequest { Value = 1 })),
@@ -54,11 +62,15 @@ namespace Cynorix.ClrExtension.Tests
         [Fact]
         public void FailingHandlerIsThrownToTheCallerWithItsMessage()
         {
-            var client = EchoTransporter.CreatePair(new CountdownEvent(1));
+            InMemoryChannel serverEnd;
+            var client = EchoTransporter.CreatePair(new CountdownEvent(1), out serverEnd);
 
             var exception = Assert.Throws<RemoteCallException>(() => client.Send(new EchoRequest { Value = 3, Fail = true }));
+            serverEnd.Dispose();
+            Assert.Throws<InvalidOperationException>(() => client.Send(new EchoRequest { Value = 4 }));
 
             Assert.Equal("Echo refused 3.", exception.Message);
+            Assert.Empty((IDictionary)typeof(TransporterBase).GetField("_messageEvents", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(client));
         }
 
         [Serializable]
@@ -87,9 +99,9 @@ namespace Cynorix.ClrExtension.Tests
                 this.StartListening(channel);
             }
 
-            public static EchoTransporter CreatePair(CountdownEvent bothArrived)
+            public static EchoTransporter CreatePair(CountdownEvent bothArrived, out InMemoryChannel serverEnd)
             {
-                InMemoryChannel clientEnd, serverEnd;
+                InMemoryChannel clientEnd;
                 InMemoryChannel.CreatePair(out clientEnd, out serverEnd);
                 new EchoTransporter(serverEnd, bothArrived);
                 return new EchoTransporter(clientEnd, bothArrived);

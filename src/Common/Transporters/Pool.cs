@@ -196,7 +196,14 @@ namespace Cynorix.ClrExtension.Common.Transporters
                 bool isTimeout = false;
                 if (waitHandle != null)
                 {
-                    isTimeout = !waitHandle.WaitOne(this._idleTimeOut, false);
+                    try
+                    {
+                        isTimeout = !waitHandle.WaitOne(this._idleTimeOut, false);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        // Dispose closed the event before the wait began; the check below exits.
+                    }
                 }
 
                 lock (this._syncRoot)

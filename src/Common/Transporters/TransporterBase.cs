@@ -103,8 +103,22 @@ namespace Cynorix.ClrExtension.Common.Transporters
                 this._messageEvents.Add(request.MessageId, responseEvent);
             }
 
-            this._channel.SendMessage(request);
-            
+            try
+            {
+                this._channel.SendMessage(request);
+            }
+            catch
+            {
+                // No response will come: release the event that waits for it.
+                lock (this._syncRoot)
+                {
+                    this._messageEvents.Remove(request.MessageId);
+                    this._eventPool.ReleaseInstance(responseEvent);
+                }
+
+                throw;
+            }
+
             responseEvent.WaitOne();
             TransporterResponse response;
             lock (this._syncRoot)

@@ -46,10 +46,16 @@ namespace Cynorix.ClrExtension.Common.Transporters.EnvelopeFormatters
                 MemoryStream readStream = this._readStreams[id];
                 readStream.Write(buffer, offset, count);
 
-                readStream.Seek(0, SeekOrigin.Begin);
-                this.DeserializeEnvelope(readStream);
-                readStream.Dispose();
-                this._readStreams.Remove(id);
+                try
+                {
+                    readStream.Seek(0, SeekOrigin.Begin);
+                    this.DeserializeEnvelope(readStream);
+                }
+                finally
+                {
+                    readStream.Dispose();
+                    this._readStreams.Remove(id);
+                }
             }
             else
             {

@@ -153,9 +153,23 @@ namespace Cynorix.ClrExtension.Common.Transporters.NamedPipeTransporters
                 return;
             }
 
+            EnvelopeFormatter formatter;
+            byte[] readBuffer;
+            lock (this._formatterLock)
+            {
+                formatter = this._formatter;
+                readBuffer = this._readBuffer;
+            }
+
+            if (formatter == null)
+            {
+                // The channel was disposed after the read completed.
+                return;
+            }
+
             if (this._pipeStream.IsMessageComplete)
             {
-                this._formatter.OnReceivedMessage(this._readBuffer, readByteCount);
+                formatter.OnReceivedMessage(readBuffer, readByteCount);
             }
             else
             {

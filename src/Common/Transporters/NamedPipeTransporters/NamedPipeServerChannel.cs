@@ -38,13 +38,16 @@ namespace Cynorix.ClrExtension.Common.Transporters.NamedPipeTransporters
             this._requestCallback = requestCallback;
             this._responseCallback = responseCallback;
 
-            if (this._clientConnected)
+            lock (this._serverStreamLock)
             {
-                this.StartListening(this._serverStream);
-            }
-            else
-            {
-                this._listeningRequested = true;
+                if (this._clientConnected)
+                {
+                    this.StartListening(this._serverStream);
+                }
+                else
+                {
+                    this._listeningRequested = true;
+                }
             }
         }
 
@@ -144,14 +147,13 @@ namespace Cynorix.ClrExtension.Common.Transporters.NamedPipeTransporters
                 }
 
                 this._serverStream.EndWaitForConnection(asyncResult);
-            }
+                this._clientConnected = true;
 
-            this._clientConnected = true;
-
-            if (this._listeningRequested)
-            {
-                this.StartListening(this._serverStream);
-                this._listeningRequested = false;
+                if (this._listeningRequested)
+                {
+                    this.StartListening(this._serverStream);
+                    this._listeningRequested = false;
+                }
             }
         }
     }
