@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
@@ -91,6 +93,7 @@ namespace Cynorix.ClrExtension.Tests
                 Assert.Contains("UnserializableException", undeserializable.Message);
                 Assert.Contains("The display is gone at 40 %.", undeserializable.Message);
                 Assert.Equal(new ArgumentException("A dataset needs a format.", "value").Message, refusedSet.Message);
+                Assert.Empty(PrivateField<IDictionary>(sides.FrameTable, "_outgoingAsyncCalls"));
             }
         }
 
@@ -165,6 +168,12 @@ namespace Cynorix.ClrExtension.Tests
                 Assert.Equal("Pump 7", dtm.DtmSystemGuiLabel);
                 Assert.Equal(new[] { "Label", "Range" }, created.Select(entry => entry.Key).OrderBy(key => key));
                 Assert.Equal(new byte[] { 0, 100 }, created["Range"].ReadData());
+
+                var format = Guid.NewGuid();
+                var dictionary = sides.SurrogateTable.AddLocalObject<IDataSubsetDictionary>(created);
+                var set = sides.ToSurrogate.InvokeMethod(dictionary, new MethodReference(MethodType.PropertySet, "FormatId", null, typeof(IDataset).AssemblyQualifiedName), new[] { ParameterCarrier.Create(format) });
+                Assert.Null(set.Exception);
+                Assert.Equal(format, created.FormatId);
             }
         }
 
@@ -205,6 +214,10 @@ namespace Cynorix.ClrExtension.Tests
                 Assert.Equal("Pump 7", information.GetDtmInfo().Name);
                 var reference = ((RemoteProxyBase)information).ObjectReference;
                 Assert.IsType<DtmInformationRemoteProxy>(frameAndMiddle.SurrogateTable.GetObject<IDtmInformation>(reference));
+
+                var functionInFrame = frameAndMiddle.Expose(middleAndDevice.Frame.LoadStaticFunction(SurrogateTests.LoadingInfo<SampleStaticFunction>()));
+                Assert.Throws<ArgumentOutOfRangeException>(() => functionInFrame.BeginExecute(2, new CynorixList<FunctionArgument>(), null, null, null));
+                Assert.Empty(PrivateField<IDictionary>(middleAndDevice.FrameTable, "_passThroughAsyncCalls"));
             }
         }
 
@@ -243,6 +256,11 @@ namespace Cynorix.ClrExtension.Tests
             {
                 Assert.Throws<ArgumentException>(() => RemoteProxyFactory.CreateRemoteProxy(new ObjectReference(type), null, null));
             }
+        }
+
+        private static T PrivateField<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

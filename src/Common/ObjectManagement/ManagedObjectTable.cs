@@ -368,6 +368,14 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
       }
     }
 
+    public void RemoveAsyncCall(AsyncResultRemoteProxy asyncCall)
+    {
+      lock (this._asyncCallsLock)
+      {
+        this._outgoingAsyncCalls.Remove(asyncCall.Id);
+      }
+    }
+
     public object GetOrAddRemoteObject(ObjectReference reference)
     {
       object return_value;
@@ -775,7 +783,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
     private InvokeResult InvokePropertySet(ManagedObject target, MethodReference method, object value)
     {
       {
-        var members = FindInterfaceMembers(TypeParser.GetType(target.Reference.ImplementedInterface), MemberTypes.Property, BindingFlags.Instance | BindingFlags.Public, PropertyMemberFilter, method);
+        var members = FindInterfaceMembers(string.IsNullOrEmpty(method.Interface) ? TypeParser.GetType(target.Reference.ImplementedInterface) : TypeParser.GetType(method.Interface), MemberTypes.Property, BindingFlags.Instance | BindingFlags.Public, PropertyMemberFilter, method);
         if (members.Length == 1 && members[0] is PropertyInfo)
         {
           var info = (PropertyInfo)members[0];
@@ -1021,8 +1029,8 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement
       var originalResult = this._remoteInvocation.InvokeMethod(objectReference, method, parameterCarriers);
       var result = new PassThroughResultBuilder(this).Build(originalResult);
 
-      // Remove after async call end
-      if (method.MethodType == MethodType.AsyncEnd)
+      // Remove after async call end, or after a begin that failed
+      if (method.MethodType == MethodType.AsyncEnd || (method.MethodType == MethodType.AsyncBegin && originalResult.Exception != null))
       {
         lock (this._asyncCallsLock)
         {

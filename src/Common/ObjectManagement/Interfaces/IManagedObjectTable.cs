@@ -26,5 +26,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement.Interfaces
         void AllowCollection(object o);
 
         void AddAsyncCall(AsyncResultRemoteProxy asyncResult);
+
+        void RemoveAsyncCall(AsyncResultRemoteProxy asyncResult);
     }
 }

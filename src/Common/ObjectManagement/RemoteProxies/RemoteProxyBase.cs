@@ -18,8 +18,8 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
 
     internal abstract class RemoteProxyBase
     {
-        private static readonly SortedList<int, RemoteProxyBase> KeepAliveProxies =
-            new SortedList<int, RemoteProxyBase>();
+        private static readonly HashSet<RemoteProxyBase> KeepAliveProxies =
+            new HashSet<RemoteProxyBase>();
         private static readonly object KeepAliveLock = new object();
 #pragma warning disable SA1401
         internal const string MethodConnectRemoteEvents = "#ConnectRemoteEvents";
@@ -49,7 +49,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
         {
             lock (KeepAliveLock)
             {
-                return new ReadOnlyCollection<RemoteProxyBase>(new List<RemoteProxyBase>(KeepAliveProxies.Values));
+                return new ReadOnlyCollection<RemoteProxyBase>(new List<RemoteProxyBase>(KeepAliveProxies));
             }
         }
 
@@ -96,7 +96,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
 
                 lock (KeepAliveLock)
                 {
-                    KeepAliveProxies.Add(GetHashCode(), this);
+                    KeepAliveProxies.Add(this);
                 }
 
                 _keptAlive = true;
@@ -114,7 +114,7 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
             {
                 lock (KeepAliveLock)
                 {
-                    KeepAliveProxies.Remove(GetHashCode());
+                    KeepAliveProxies.Remove(this);
                 }
 
                 _keptAlive = false;
@@ -697,7 +697,17 @@ namespace Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies
             var methodRef = assembler.MethodReference;
             methodRef.AsyncResultReference = asyncResult.Id;
 
-            ProcessInvokeResult(this.RemoteInvocation.InvokeMethod(this.ObjectReference, methodRef, assembler.Parameters));
+            try
+            {
+                ProcessInvokeResult(this.RemoteInvocation.InvokeMethod(this.ObjectReference, methodRef, assembler.Parameters));
+            }
+            catch
+            {
+                // The begin call failed, so no completion will remove the async call.
+                this.ManagedObjectTable.RemoveAsyncCall(asyncResult);
+                throw;
+            }
+
             return asyncResult;
         }
 
