@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using Cynorix.ClrExtension.Common;
@@ -15,6 +16,7 @@ using Cynorix.Dtm.Ui;
 using Cynorix.Frame;
 using Cynorix.Frame.Storage;
 using Cynorix.Frame.Ui;
+using SampleVendor.Dtm;
 
 namespace Cynorix.ClrExtension.Tests
 {
@@ -338,6 +340,22 @@ namespace Cynorix.ClrExtension.Tests
                 : base(message)
             {
             }
+        }
+    }
+
+    /// <summary>
+    /// Test double of a DTM that is slow to load: its constructor waits until the test lets it finish.
+    /// </summary>
+    public sealed class SlowLoadingDtm : SampleDtm
+    {
+        public static readonly ManualResetEvent Loading = new ManualResetEvent(false);
+
+        public static readonly ManualResetEvent MayFinish = new ManualResetEvent(false);
+
+        public SlowLoadingDtm()
+        {
+            Loading.Set();
+            MayFinish.WaitOne();
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Reflection;
+using System.Threading;
 using Cynorix.ClrExtension.Common.ObjectManagement;
 using Cynorix.ClrExtension.Common.ObjectManagement.Interfaces;
 using Cynorix.ClrExtension.Common.Proxy;
@@ -11,7 +12,8 @@ namespace Cynorix.ClrExtension.Tests
 {
     /// <summary>
     /// Test helper: a frame's SurrogateProcess and a surrogate's SurrogateManager, joined as SurrogateProcess.Connect
-    /// joins them, but through an in-memory channel pair instead of the named pipe and the surrogate process.
+    /// joins them, but through an in-memory channel pair instead of the named pipe and the surrogate process, with a
+    /// shutdown timer that only a test fires and an unnamed semaphore instead of the shared one.
     /// </summary>
     internal sealed class Sides : IDisposable
     {
@@ -28,6 +30,8 @@ namespace Cynorix.ClrExtension.Tests
             this.FrameTable = new ManagedObjectTable(this._frameChannel);
             SetField(this.Frame, "_surrogateManager", this._frameChannel);
             SetField(this.Frame, "_managedObjectTable", this.FrameTable);
+            SetField(this.Frame, "_shutdownTimer", new Timer(state => { }));
+            SetField(this.Frame, "_shutdownSignal", new Semaphore(0, 1));
             this.SurrogateTable = (ManagedObjectTable)typeof(SurrogateManager).GetField("_managedObjectTable", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(this._surrogate);
             this._frameChannel.Initialize("interaction", "appdomain");
             this._frameChannel.ChangeCulture(CultureInfo.CurrentUICulture);
@@ -57,8 +61,7 @@ namespace Cynorix.ClrExtension.Tests
 
         public void Dispose()
         {
-            this.FrameTable.Dispose();
-            this._frameChannel.Dispose();
+            this.Frame.Dispose();
             this._surrogate.Dispose();
         }
 

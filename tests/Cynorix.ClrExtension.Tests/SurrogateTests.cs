@@ -1,9 +1,12 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
+using System.Threading.Tasks;
 using Cynorix.ClrExtension.Common.Exceptions;
 using Cynorix.ClrExtension.Common.Messages;
 using Cynorix.ClrExtension.Common.ObjectManagement.RemoteProxies;
+using Cynorix.ClrExtension.Common.Proxy;
 using Cynorix.Dtm.Functions;
 using Cynorix.Frame;
 using SampleVendor.Dtm;
@@ -33,6 +36,24 @@ namespace Cynorix.ClrExtension.Tests
                 Assert.Equal(tag, dtm.DtmSystemTag);
                 Assert.Equal("Pump 7", dtm.DtmSystemGuiLabel);
                 Assert.Equal(Path.GetDirectoryName(typeof(SampleDtm).Assembly.Location), loadingInfo.DtmRootPath);
+            }
+        }
+
+        [Fact]
+        public void ShutdownTimerWaitsUntilALoadingDtmIsInTheTable()
+        {
+            using (var sides = new Sides())
+            {
+                var loading = Task.Factory.StartNew(() => sides.Frame.LoadDtm(LoadingInfo<SlowLoadingDtm>()), TaskCreationOptions.LongRunning);
+                Assert.True(SlowLoadingDtm.Loading.WaitOne(TimeSpan.FromSeconds(10)));
+
+                var timerFired = Task.Factory.StartNew(() => typeof(SurrogateProcess).GetMethod("ShutdownTimerCallback", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(sides.Frame, new object[] { null }), TaskCreationOptions.LongRunning);
+                Assert.False(timerFired.Wait(500));
+                SlowLoadingDtm.MayFinish.Set();
+
+                Assert.True(timerFired.Wait(TimeSpan.FromSeconds(10)));
+                loading.Result.Init(null, "Pump 8", Guid.NewGuid(), null, null);
+                Assert.Equal("Pump 8", loading.Result.DtmSystemGuiLabel);
             }
         }
 

@@ -39,30 +39,46 @@ namespace Cynorix.ClrExtension.Common.Proxy
 
 		public IDtm LoadDtm(DtmObjectLoadingInfo objectLoadingInfo)
 		{
-			CheckStartSurrogate();
-			ObjectReference remoteInstanceReference = _surrogateManager.LoadDtm(objectLoadingInfo);
-			return (IDtm)_managedObjectTable.GetOrAddRemoteObject(remoteInstanceReference);
+			// The shutdown timer must not close the surrogate before the loaded object is in the table.
+			lock (_shutdownSyncLock)
+			{
+				CheckStartSurrogate();
+				ObjectReference remoteInstanceReference = _surrogateManager.LoadDtm(objectLoadingInfo);
+				return (IDtm)_managedObjectTable.GetOrAddRemoteObject(remoteInstanceReference);
+			}
 		}
 
 		public IDtmInfoBuilder LoadDtmInfoBuilder(DtmObjectLoadingInfo objectLoadingInfo)
 		{
-			CheckStartSurrogate();
-			ObjectReference remoteInfoBuilderRef = _surrogateManager.LoadDtmInfoBuilder(objectLoadingInfo);
-			return (IDtmInfoBuilder)_managedObjectTable.GetOrAddRemoteObject(remoteInfoBuilderRef);
+			// The shutdown timer must not close the surrogate before the loaded object is in the table.
+			lock (_shutdownSyncLock)
+			{
+				CheckStartSurrogate();
+				ObjectReference remoteInfoBuilderRef = _surrogateManager.LoadDtmInfoBuilder(objectLoadingInfo);
+				return (IDtmInfoBuilder)_managedObjectTable.GetOrAddRemoteObject(remoteInfoBuilderRef);
+			}
 		}
 
 		public IDtmUiFunction LoadDtmUi(DtmObjectLoadingInfo objectLoadingInfo)
 		{
-			CheckStartSurrogate();
-			ObjectReference remoteUiRef = _surrogateManager.LoadDtmUi(objectLoadingInfo);
-			return (IDtmUiFunction)_managedObjectTable.GetOrAddRemoteObject(remoteUiRef);
+			// The shutdown timer must not close the surrogate before the loaded object is in the table.
+			lock (_shutdownSyncLock)
+			{
+				CheckStartSurrogate();
+				ObjectReference remoteUiRef = _surrogateManager.LoadDtmUi(objectLoadingInfo);
+				return (IDtmUiFunction)_managedObjectTable.GetOrAddRemoteObject(remoteUiRef);
+			}
 		}
 		
 		public IStaticFunction LoadStaticFunction(DtmObjectLoadingInfo objectLoadingInfo)
 		{
-			CheckStartSurrogate();
-			ObjectReference remoteInstanceReference = _surrogateManager.LoadStaticFunction(objectLoadingInfo);
-			return (IStaticFunction)_managedObjectTable.GetOrAddRemoteObject(remoteInstanceReference);
+			// The shutdown timer must not close the surrogate before the loaded object is in the table.
+			lock (_shutdownSyncLock)
+			{
+				CheckStartSurrogate();
+				ObjectReference remoteInstanceReference = _surrogateManager.LoadStaticFunction(objectLoadingInfo);
+				return (IStaticFunction)_managedObjectTable.GetOrAddRemoteObject(remoteInstanceReference);
+			}
 		}
 
 		[SuppressMessage("Microsoft.Design", "CA1062:ValidateArgumentsOfPublicMethods", MessageId = "1", Justification = "Checked against null before")]
