@@ -40,7 +40,7 @@ namespace Cynorix.ClrExtension.Tests
         }
 
         [Fact]
-        public void ShutdownTimerWaitsUntilALoadingDtmIsInTheTable()
+        public async Task ShutdownTimerWaitsUntilALoadingDtmIsInTheTable()
         {
             using (var sides = new Sides())
             {
@@ -48,12 +48,13 @@ namespace Cynorix.ClrExtension.Tests
                 Assert.True(SlowLoadingDtm.Loading.WaitOne(TimeSpan.FromSeconds(10)));
 
                 var timerFired = Task.Factory.StartNew(() => typeof(SurrogateProcess).GetMethod("ShutdownTimerCallback", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(sides.Frame, new object[] { null }), TaskCreationOptions.LongRunning);
-                Assert.False(timerFired.Wait(500));
+                Assert.NotSame(timerFired, await Task.WhenAny(timerFired, Task.Delay(500)));
                 SlowLoadingDtm.MayFinish.Set();
 
-                Assert.True(timerFired.Wait(TimeSpan.FromSeconds(10)));
-                loading.Result.Init(null, "Pump 8", Guid.NewGuid(), null, null);
-                Assert.Equal("Pump 8", loading.Result.DtmSystemGuiLabel);
+                await timerFired;
+                var dtm = await loading;
+                dtm.Init(null, "Pump 8", Guid.NewGuid(), null, null);
+                Assert.Equal("Pump 8", dtm.DtmSystemGuiLabel);
             }
         }
 
