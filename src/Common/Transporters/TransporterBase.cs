@@ -97,7 +97,7 @@ namespace Cynorix.ClrExtension.Common.Transporters
             ManualResetEvent responseEvent;
             lock (this._syncRoot)
             {
-                request.MessageId = ++TransporterBase._lastMessageId;
+                request.MessageId = Interlocked.Increment(ref TransporterBase._lastMessageId);
                 responseEvent = this._eventPool.GetInstance();
                 responseEvent.Reset();
                 this._messageEvents.Add(request.MessageId, responseEvent);
